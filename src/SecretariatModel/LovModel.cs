@@ -1,0 +1,7 @@
+namespace SecretariatModel
+{
+    public class LovModel
+    {
+        public string LovTitle { get; set; }
+    }
+}
