@@ -105,9 +105,7 @@ namespace SecretariatDAL
 
 
             var id = new Guid(cmd.ExecuteScalar().ToString());
-            // Unlike the master class, this always passes null for the transaction when closing,
-            // whatever sqlTran the caller gave.
-            DorsanexConnectionManager.CloseConnection(cmd.Connection, null);
+            DorsanexConnectionManager.CloseConnection(cmd.Connection, sqlTran);
             return id;
         }
 
@@ -143,7 +141,7 @@ namespace SecretariatDAL
             }
 
             iDataReader.Close();
-            DorsanexConnectionManager.CloseConnection(cmd.Connection, null);
+            DorsanexConnectionManager.CloseConnection(cmd.Connection, sqlTran);
             return seccustomformslistModel;
         }
 
@@ -166,7 +164,7 @@ namespace SecretariatDAL
             }
 
             iDataReader.Close();
-            DorsanexConnectionManager.CloseConnection(cmd.Connection, null);
+            DorsanexConnectionManager.CloseConnection(cmd.Connection, sqlTran);
             return seccustomformslistModel;
         }
 
@@ -191,7 +189,7 @@ namespace SecretariatDAL
             }
 
             iDataReader.Close();
-            DorsanexConnectionManager.CloseConnection(cmd.Connection, null);
+            DorsanexConnectionManager.CloseConnection(cmd.Connection, sqlTran);
             return listSecCustomformslist;
         }           
 
@@ -219,7 +217,7 @@ namespace SecretariatDAL
             }
 
             iDataReader.Close();
-            DorsanexConnectionManager.CloseConnection(cmd.Connection, null);
+            DorsanexConnectionManager.CloseConnection(cmd.Connection, sqlTran);
             return listSecCustomformslist;
         }
 
@@ -269,7 +267,7 @@ namespace SecretariatDAL
             }           
 
             cmd.ExecuteNonQuery();
-            DorsanexConnectionManager.CloseConnection(cmd.Connection, null);
+            DorsanexConnectionManager.CloseConnection(cmd.Connection, sqlTran);
         }
 
         /// <summary>
@@ -296,7 +294,7 @@ namespace SecretariatDAL
             }
 
             cmd.ExecuteNonQuery();
-            DorsanexConnectionManager.CloseConnection(cmd.Connection, null);
+            DorsanexConnectionManager.CloseConnection(cmd.Connection, sqlTran);
         }
 
           /// <summary>
@@ -313,7 +311,7 @@ namespace SecretariatDAL
             cmd.CommandText = "Delete From SecCustomFormsList Where GSecCustomFormsListMasterID=@GSecCustomFormsListMasterID";
             cmd.Parameters.AddWithValue("@GSecCustomFormsListMasterID", gSecCustomFormsListMasterID);                      
             cmd.ExecuteNonQuery();
-            DorsanexConnectionManager.CloseConnection(cmd.Connection, null);
+            DorsanexConnectionManager.CloseConnection(cmd.Connection, sqlTran);
         }
 
         #endregion
