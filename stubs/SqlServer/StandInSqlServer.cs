@@ -67,7 +67,6 @@ namespace SqlServerStandIn
         public void Dispose()
         {
             listener.Stop();
-            SqliteConnection.ClearAllPools();
             try { Directory.Delete(folder, true); } catch (IOException) { }
         }
 
@@ -168,7 +167,7 @@ namespace SqlServerStandIn
                             break;
                     }
                 }
-                catch (Exception e) when (e is IOException || e is EndOfStreamException)
+                catch (IOException)
                 {
                     return false;
                 }
@@ -210,8 +209,9 @@ namespace SqlServerStandIn
 
             void Use(string name)
             {
+                // Unpooled, so that closing it also ends a transaction left open there.
                 db?.Dispose();
-                db = new SqliteConnection("Data Source=" + Path.Combine(server.folder, name + ".db"));
+                db = new SqliteConnection("Pooling=False;Data Source=" + Path.Combine(server.folder, name + ".db"));
                 db.Open();
                 db.CreateFunction("NEWID", () => Guid.NewGuid().ToString());
                 database = name;
