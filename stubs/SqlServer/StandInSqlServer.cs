@@ -136,7 +136,7 @@ namespace SqlServerStandIn
                     }
                     catch (Exception e)
                     {
-                        Error(w, e is SqliteException s ? s.Message : e.Message);
+                        Error(w, e.Message);
                     }
 
                     Send(((MemoryStream)w.BaseStream).ToArray());
@@ -332,7 +332,7 @@ namespace SqlServerStandIn
                 switch (BitConverter.ToUInt16(p, BitConverter.ToInt32(p, 0)))
                 {
                     case 5:
-                        Run("BEGIN");
+                        NonQuery("BEGIN");
                         transaction = Environment.TickCount64;
                         EnvChange(w, 8, Bytes(BitConverter.GetBytes(transaction)), Bytes());
                         break;
@@ -352,11 +352,11 @@ namespace SqlServerStandIn
             void EndTransaction(string sql)
             {
                 if (transaction != 0)
-                    Run(sql);
+                    NonQuery(sql);
                 transaction = 0;
             }
 
-            void Run(string sql)
+            void NonQuery(string sql)
             {
                 using var command = db.CreateCommand();
                 command.CommandText = sql;
@@ -411,15 +411,7 @@ namespace SqlServerStandIn
                 {
                     w.Write(0);
                     w.Write((ushort)1);
-                    w.Write(types[c] switch
-                    {
-                        "UNIQUEIDENTIFIER" => new byte[] { 0x24, 16 },
-                        "DATETIME" => new byte[] { 0x6F, 8 },
-                        "BIT" => new byte[] { 0x68, 1 },
-                        "TINYINT" => new byte[] { 0x26, 1 },
-                        "INT" or "INTEGER" => new byte[] { 0x26, 4 },
-                        _ => new byte[] { 0xE7, 0xFF, 0xFF }.Concat(Collation).ToArray(),
-                    });
+                    w.Write(TypeInfo(types[c]));
                     string name = reader.GetName(c);
                     w.Write(Chars(name.Length > 128 ? "" : name));
                 }
@@ -434,49 +426,54 @@ namespace SqlServerStandIn
                 Done(w, 0x11, rows.Count);
             }
 
+            static byte[] TypeInfo(string type) => type switch
+            {
+                "UNIQUEIDENTIFIER" => new byte[] { 0x24, 16 },
+                "DATETIME" => new byte[] { 0x6F, 8 },
+                "BIT" => new byte[] { 0x68, 1 },
+                "TINYINT" => new byte[] { 0x26, 1 },
+                "INT" or "INTEGER" => new byte[] { 0x26, 4 },
+                _ => new byte[] { 0xE7, 0xFF, 0xFF }.Concat(Collation).ToArray(),
+            };
+
             static void WriteValue(BinaryWriter w, string type, object value)
             {
-                bool isNull = value is DBNull;
+                if (value is DBNull)
+                {
+                    // NULL: the PLP null length for nvarchar(max), a zero length for the others.
+                    if (TypeInfo(type)[0] == 0xE7)
+                        w.Write(-1L);
+                    else
+                        w.Write((byte)0);
+                    return;
+                }
+
                 switch (type)
                 {
-                    case "UNIQUEIDENTIFIER" when !isNull:
+                    case "UNIQUEIDENTIFIER":
                         w.Write((byte)16);
                         w.Write(Guid.Parse(value.ToString()).ToByteArray());
                         break;
-                    case "DATETIME" when !isNull:
+                    case "DATETIME":
                         var date = DateTime.Parse(value.ToString(), CultureInfo.InvariantCulture);
                         w.Write((byte)8);
                         w.Write((date.Date - BaseDate).Days);
                         w.Write((uint)Math.Round(date.TimeOfDay.TotalMilliseconds * 0.3));
                         break;
-                    case "BIT" when !isNull:
+                    case "BIT":
                         w.Write((byte)1);
                         w.Write((byte)(Convert.ToInt64(value) != 0 ? 1 : 0));
                         break;
-                    case "TINYINT" when !isNull:
+                    case "TINYINT":
                         w.Write((byte)1);
                         w.Write(Convert.ToByte(value));
                         break;
-                    case "INT" when !isNull:
-                    case "INTEGER" when !isNull:
+                    case "INT":
+                    case "INTEGER":
                         w.Write((byte)4);
                         w.Write(Convert.ToInt32(value));
                         break;
-                    case "UNIQUEIDENTIFIER":
-                    case "DATETIME":
-                    case "BIT":
-                    case "TINYINT":
-                    case "INT":
-                    case "INTEGER":
-                        w.Write((byte)0);
-                        break;
                     default:
-                        if (isNull)
-                        {
-                            w.Write(-1L);
-                            break;
-                        }
-
                         // nvarchar(max) travels as PLP: total length, one chunk, terminator.
                         var bytes = Encoding.Unicode.GetBytes(Convert.ToString(value, CultureInfo.InvariantCulture));
                         w.Write((long)bytes.Length);
