@@ -50,6 +50,7 @@ FROM            dbo.Messages INNER JOIN
             var doSomethingList = new List<MessageBoxModel>();
             while (sqldr.Read())
                 doSomethingList.Add(ConvertDataRowToObject(sqldr));
+            sqldr.Close();
             DorsanexConnectionManager.CloseConnection(sqlcomm.Connection, sqlTran);
             return doSomethingList;
         }

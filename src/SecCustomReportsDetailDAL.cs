@@ -101,6 +101,7 @@ namespace SecretariatDAL
                 detail = ConvertDataRowToObject(sqldr);
             }
             
+            sqldr.Close();
             DorsanexConnectionManager.CloseConnection(sqlcomm.Connection, sqlTran);
             return detail;
         }
@@ -128,6 +129,7 @@ namespace SecretariatDAL
                 detailList.Add(ConvertDataRowToObject(sqldr));
             }
             
+            sqldr.Close();
             DorsanexConnectionManager.CloseConnection(sqlcomm.Connection, sqlTran);
             return detailList;
         }

@@ -193,7 +193,12 @@ namespace SecretariatDAL.Tests
                     var transaction = connection.BeginTransaction();
                     list = SecCustomFormsListMasterDAL.Insert(new SecCustomFormsListMasterModel { ListName = "Tx" }, connection, transaction);
                     entry = SecCustomFormsListDAL.Insert(new SecCustomFormsListModel { GSecCustomFormsListMasterID = list, ListValue = "1", ListDisplay = "One" }, connection, transaction);
-                    detail = SecCustomReportsDetailDAL.Insert(NewReportDetail(Guid.NewGuid()), connection, transaction);
+                    var report = Guid.NewGuid();
+                    detail = SecCustomReportsDetailDAL.Insert(NewReportDetail(report), connection, transaction);
+                    // Each read leaves the connection free for the next command of the transaction.
+                    MessageBoxDAL.SelectAll(1403, null, null, connection, transaction);
+                    Assert.Equal(detail, SecCustomReportsDetailDAL.Select(detail, connection, transaction).GReportsDetailId);
+                    Assert.Single(SecCustomReportsDetailDAL.SelectAll(report, connection, transaction));
                     if (commit)
                         transaction.Commit();
                     else
