@@ -184,14 +184,16 @@ namespace SecretariatDAL
             SqlCommand cmd = DorsanexConnectionManager.ConfigureCommand(sqlcon, sqlTran, DatabaseName);
             cmd.CommandText = "Select LovTableName From SecCustomFormsListMaster Where GSecCustomFormsListMasterID=@GSecCustomFormsListMasterID";
             cmd.Parameters.AddWithValue("@GSecCustomFormsListMasterID", gSecCustomFormsListMasterID);
-            // A missing master row makes ExecuteScalar return null, so ToString throws here. A
-            // NULL LovTableName comes back as DBNull, which turns into "".
-            var tableName  = cmd.ExecuteScalar().ToString();
+            // A missing master row (null) and a NULL LovTableName (DBNull) both turn into "".
+            var tableName  = Convert.ToString(cmd.ExecuteScalar());
 
             // An empty table name means the list has no lookup source, so null is returned rather
             // than an empty list. Callers must handle both results.
             if (tableName == string.Empty)
+            {
+                DorsanexConnectionManager.CloseConnection(cmd.Connection, sqlTran);
                 return null;
+            }
             
             cmd.CommandText = "SELECT Column_Name As FieldName FROM  INFORMATION_SCHEMA.columns WHERE TABLE_NAME = @TableName AND Column_Name NOT LIKE '%deleted%';";
             // The command is reused for the second query, so the old parameter must be removed

@@ -138,6 +138,18 @@ namespace SecretariatDAL.Tests
 
             Assert.Equal(new[] { "Code", "Title" }, SecCustomFormsListMasterDAL.SelectFields(id).Select(f => f.LovTitle));
             Assert.Null(SecCustomFormsListMasterDAL.SelectFields(NewList()));
+            var shared = DorsanexConnectionManager.ConnectionString;
+            DorsanexConnectionManager.ConnectionString = shared + ";Max Pool Size=1;Connect Timeout=2";
+            try
+            {
+                // With one pooled connection, the second call finds it free only if the first released it.
+                Assert.Null(SecCustomFormsListMasterDAL.SelectFields(NewList()));
+                Assert.Null(SecCustomFormsListMasterDAL.SelectFields(NewList()));
+            }
+            finally
+            {
+                DorsanexConnectionManager.ConnectionString = shared;
+            }
 
             Assert.Equal("", SecCustomFormsListMasterDAL.SelectQuery(id));
             SecCustomFormsListMasterDAL.UpdateQuery(id, "SELECT Code, Title FROM LovCities");
