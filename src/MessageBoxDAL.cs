@@ -47,12 +47,12 @@ FROM            dbo.Messages INNER JOIN
             // The connection is closed only after every row has been read; an exception before
             // that point leaves it to the caller.
             IDataReader sqldr = sqlcomm.ExecuteReader();
-            var doSomethingList = new List<MessageBoxModel>();
+            var messageBoxList = new List<MessageBoxModel>();
             while (sqldr.Read())
-                doSomethingList.Add(ConvertDataRowToObject(sqldr));
+                messageBoxList.Add(ConvertDataRowToObject(sqldr));
             sqldr.Close();
             DorsanexConnectionManager.CloseConnection(sqlcomm.Connection, sqlTran);
-            return doSomethingList;
+            return messageBoxList;
         }
 
         /// <summary>
