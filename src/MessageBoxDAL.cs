@@ -40,9 +40,9 @@ FROM            dbo.Messages INNER JOIN
 
             // With FromDate set and ToDate null, BETWEEN compares against NULL and no row matches.
             if (ToDate.HasValue)
-                sqlcomm.Parameters.AddWithValue("ToDate", ToDate);
+                sqlcomm.Parameters.AddWithValue("@ToDate", ToDate);
             else
-                sqlcomm.Parameters.AddWithValue("ToDate", DBNull.Value);
+                sqlcomm.Parameters.AddWithValue("@ToDate", DBNull.Value);
 
             // The connection is closed only after every row has been read; an exception before
             // that point leaves it to the caller.
