@@ -42,47 +42,47 @@ namespace SecretariatDAL
         {
             // Maps one reader row to a model. The reader must expose every column read here, or
             // the indexer throws, so a query feeding this must return all of them.
-            SecCustomFormsListMasterModel secCustomFormsListMasterModelManager = new SecCustomFormsListMasterModel();
+            SecCustomFormsListMasterModel secCustomFormsListMasterModel = new SecCustomFormsListMasterModel();
 
             // A NULL identity leaves the model default of zero. Parsing through ToString keeps the
             // conversion independent of the provider's boxed type.
             if (iDataReader["SecCustomFormsListMasterID"] != DBNull.Value)
             {
-                secCustomFormsListMasterModelManager.SecCustomFormsListMasterID = int.Parse(iDataReader["SecCustomFormsListMasterID"].ToString());
+                secCustomFormsListMasterModel.SecCustomFormsListMasterID = int.Parse(iDataReader["SecCustomFormsListMasterID"].ToString());
             }
 
             // A NULL Guid column leaves Guid.Empty, which the write methods treat as "no value"
             // again.
             if (iDataReader["GSecCustomFormsListMasterID"] != DBNull.Value)
             {
-                secCustomFormsListMasterModelManager.GSecCustomFormsListMasterID = new Guid(iDataReader["GSecCustomFormsListMasterID"].ToString());
+                secCustomFormsListMasterModel.GSecCustomFormsListMasterID = new Guid(iDataReader["GSecCustomFormsListMasterID"].ToString());
             }
 
             // ToString on DBNull yields an empty string, so NULL text columns come back as ""
             // rather than null.
-            secCustomFormsListMasterModelManager.ListName = iDataReader["ListName"].ToString();
+            secCustomFormsListMasterModel.ListName = iDataReader["ListName"].ToString();
             if (iDataReader["ListKind"] != DBNull.Value)
             {
-                secCustomFormsListMasterModelManager.ListKind = byte.Parse(iDataReader["ListKind"].ToString());
+                secCustomFormsListMasterModel.ListKind = byte.Parse(iDataReader["ListKind"].ToString());
             }
 
             // The three lookup columns are read the same way: NULL becomes "".
-            secCustomFormsListMasterModelManager.LovTableName = iDataReader["LovTableName"].ToString();
-            secCustomFormsListMasterModelManager.LovFieldValue = iDataReader["LovFieldValue"].ToString();
-            secCustomFormsListMasterModelManager.LovFieldDisplay = iDataReader["LovFieldDisplay"].ToString();
+            secCustomFormsListMasterModel.LovTableName = iDataReader["LovTableName"].ToString();
+            secCustomFormsListMasterModel.LovFieldValue = iDataReader["LovFieldValue"].ToString();
+            secCustomFormsListMasterModel.LovFieldDisplay = iDataReader["LovFieldDisplay"].ToString();
             // Only this column is guarded, so a NULL query leaves the model's own default in place
             // instead of "".
             if (iDataReader["LovSelectQuery"] != DBNull.Value)
             {
-                secCustomFormsListMasterModelManager.LovSelectQuery = iDataReader["LovSelectQuery"].ToString();
+                secCustomFormsListMasterModel.LovSelectQuery = iDataReader["LovSelectQuery"].ToString();
             }
 
             if (iDataReader["GCompanyID"] != DBNull.Value)
             {
-                secCustomFormsListMasterModelManager.GCompanyID = new Guid(iDataReader["GCompanyID"].ToString());
+                secCustomFormsListMasterModel.GCompanyID = new Guid(iDataReader["GCompanyID"].ToString());
             }
 
-            return secCustomFormsListMasterModelManager;
+            return secCustomFormsListMasterModel;
         }
 
         /// <summary>
