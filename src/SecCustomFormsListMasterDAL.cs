@@ -340,8 +340,7 @@ namespace SecretariatDAL
             SqlCommand cmd = DorsanexConnectionManager.ConfigureCommand(sqlcon, sqlTran, DatabaseName);
             cmd.CommandText = "usp_SecCustomFormsListMasterDelete";
             cmd.CommandType = CommandType.StoredProcedure;
-            // Guid.Empty is sent as NULL, and the trailing semicolon after the else block is an
-            // empty statement.
+            // Guid.Empty is sent as NULL.
             if (gSecCustomFormsListMasterID == Guid.Empty)
             {
                 cmd.Parameters.AddWithValue("@GSecCustomFormsListMasterID", DBNull.Value);
@@ -349,7 +348,7 @@ namespace SecretariatDAL
             else
             {
                 cmd.Parameters.AddWithValue("@GSecCustomFormsListMasterID", gSecCustomFormsListMasterID);
-            };
+            }
 
             cmd.ExecuteNonQuery();
             DorsanexConnectionManager.CloseConnection(cmd.Connection, sqlTran);
