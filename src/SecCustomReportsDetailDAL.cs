@@ -86,10 +86,8 @@ namespace SecretariatDAL
             // Stays null when no row has the given id, so callers must check for null.
             SecCustomReportsDetailModel detail = null;
             
-            string query = @"SELECT * FROM SecCustomReportsDetail WHERE GReportsDetailId = @GReportsDetailId";
-
             SqlCommand sqlcomm = DorsanexConnectionManager.ConfigureCommand(sqlcon, sqlTran, DatabaseName);
-            sqlcomm.CommandText = query;
+            sqlcomm.CommandText = @"SELECT * FROM SecCustomReportsDetail WHERE GReportsDetailId = @GReportsDetailId";
             sqlcomm.CommandType = CommandType.Text;
             sqlcomm.Parameters.AddWithValue("@GReportsDetailId", reportsDetailId);
             
@@ -115,10 +113,8 @@ namespace SecretariatDAL
             // Returns an empty list, never null, when the report has no detail rows.
             List<SecCustomReportsDetailModel> detailList = new List<SecCustomReportsDetailModel>();
             
-            string query = @"SELECT * FROM SecCustomReportsDetail WHERE GReportsID = @GReportsID";
-
             SqlCommand sqlcomm = DorsanexConnectionManager.ConfigureCommand(sqlcon, sqlTran, DatabaseName);
-            sqlcomm.CommandText = query;
+            sqlcomm.CommandText = @"SELECT * FROM SecCustomReportsDetail WHERE GReportsID = @GReportsID";
             sqlcomm.CommandType = CommandType.Text;
             sqlcomm.Parameters.AddWithValue("@GReportsID", reportsID);
             
