@@ -29,8 +29,8 @@ namespace SecretariatDAL
                 Query = iDataReader ["Query"].ToString(),
                 CreatedByDate = DateTime.Parse(iDataReader ["CreatedByDate"].ToString()),
                 GCreatedByID = new Guid(iDataReader ["GCreatedByID"].ToString()),
-                LastUpdatedDate = string.IsNullOrEmpty(iDataReader ["LastUpdatedDate"].ToString()) ? null : (DateTime?)DateTime.Parse(iDataReader ["LastUpdatedDate"].ToString()),
-                GLastUpdatedBy = string.IsNullOrEmpty(iDataReader ["GLastUpdatedBy"].ToString()) ? null : (Guid?)new Guid(iDataReader ["GLastUpdatedBy"].ToString())
+                LastUpdatedDate = string.IsNullOrEmpty(iDataReader ["LastUpdatedDate"].ToString()) ? null : DateTime.Parse(iDataReader ["LastUpdatedDate"].ToString()),
+                GLastUpdatedBy = string.IsNullOrEmpty(iDataReader ["GLastUpdatedBy"].ToString()) ? null : new Guid(iDataReader ["GLastUpdatedBy"].ToString())
             };
             return obj;
         }
