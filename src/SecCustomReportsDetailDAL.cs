@@ -20,7 +20,7 @@ namespace SecretariatDAL
         /// </summary>
         private static SecCustomReportsDetailModel ConvertDataRowToObject(IDataReader iDataReader)
         {
-            var obj = new SecCustomReportsDetailModel()
+            return new SecCustomReportsDetailModel()
             {
                 GReportsDetailId = new Guid(iDataReader ["GReportsDetailId"].ToString()),
                 ReportsDetailTitle = iDataReader ["ReportsDetailTitle"].ToString(),
@@ -32,7 +32,6 @@ namespace SecretariatDAL
                 LastUpdatedDate = string.IsNullOrEmpty(iDataReader ["LastUpdatedDate"].ToString()) ? null : DateTime.Parse(iDataReader ["LastUpdatedDate"].ToString()),
                 GLastUpdatedBy = string.IsNullOrEmpty(iDataReader ["GLastUpdatedBy"].ToString()) ? null : new Guid(iDataReader ["GLastUpdatedBy"].ToString())
             };
-            return obj;
         }
 
         /// <summary>
